@@ -3,7 +3,6 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using System.Runtime.Serialization;
-using FileDetails = Base.Master.FileDetails;
 using Integration;
 using System.Security.Cryptography.X509Certificates;
 

@@ -4,11 +4,9 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Text;
-using Integration_VaultFile;
 using Microsoft.CSharp.RuntimeBinder;
 using Newtonsoft.Json;
 using RestSharp;
-using FileDetails = Base.Master.FileDetails;
 using Integration;
 
 namespace Integration;

@@ -2,7 +2,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 using Microsoft.CSharp.RuntimeBinder;
 using Newtonsoft.Json;
-using FileDetails = Base.Master.FileDetails;
 namespace Integration;
 
 public static partial class BankIntegration
