@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using RestSharp;
+using RestSharp.Authenticators;
 using System;
 using System.Net;
 using Newtonsoft.Json.Linq;
