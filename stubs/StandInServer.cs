@@ -37,6 +37,7 @@ namespace Stubs
         public int Status = 200;
         public string ContentType = "application/json";
         public byte[] Body = new byte[0];
+        public NameValueCollection Headers = new NameValueCollection();
 
         public static StandInReply Text(string text, int status = 200, string content_type = "text/plain")
         {
@@ -122,6 +123,8 @@ namespace Stubs
                 {
                     ctx.Response.StatusCode = reply.Status;
                     ctx.Response.ContentType = reply.ContentType;
+                    foreach (string name in reply.Headers)
+                        ctx.Response.AddHeader(name, reply.Headers[name]);
                     ctx.Response.ContentLength64 = reply.Body.Length;
                     ctx.Response.OutputStream.Write(reply.Body, 0, reply.Body.Length);
                     ctx.Response.Close();
