@@ -70,6 +70,8 @@ namespace Stubs
             {
                 if (m_Listener != null)
                     return;
+                Add("https://api.exotel.in", ExotelStandIn.Handle);
+                Add("https://app.messageautosender.com", WhatsAppStandIn.Handle);
 
                 var probe = new TcpListener(IPAddress.Loopback, 0);
                 probe.Start();
