@@ -80,6 +80,8 @@ namespace Stubs
                 m_Listener.Start();
                 var t = new Thread(Serve) { IsBackground = true };
                 t.Start();
+
+                Add("https://mws.amazonservices.in/", MwsServer.Handle);
             }
         }
 
