@@ -185,16 +185,18 @@ namespace Integration.Tests
         public void GetExcelData_reads_the_sales_csv_from_the_zip()
         {
             DateTime from = new DateTime(2021, 3, 1), to = new DateTime(2021, 3, 31);
-            string error;
-            DataTable dt = GetExcelData(Zip("GST_MTR_B2B_CUSTOM-S1-2021_03_01-2021_03_31.csv", "Invoice Number,Invoice Amount\nINV-1,118\nINV-2,236\n"),
-                AmazonReportRequestMode.B2B_SalesReport, "S1", from, to, out error);
+            string error, good = Zip("GST_MTR_B2B_CUSTOM-S1-2021_03_01-2021_03_31.csv", "Invoice Number,Invoice Amount\nINV-1,118\nINV-2,236\n");
+            DataTable dt = GetExcelData(good, AmazonReportRequestMode.B2B_SalesReport, "S1", from, to, out error);
 
             Assert.Equal("", error);
             Assert.Equal(new[] { "INV-1", "INV-2" }, dt.Rows.Cast<DataRow>().Select(x => x["Invoice Number"]));
 
-            dt = GetExcelData(Zip("GST_MTR_B2C_CUSTOM-S1-2021_03_01-2021_03_31.csv", "Invoice Number\nINV-3\n"), AmazonReportRequestMode.B2B_SalesReport, "S1", from, to, out error);
+            string bad = Zip("GST_MTR_B2C_CUSTOM-S1-2021_03_01-2021_03_31.csv", "Invoice Number\nINV-3\n");
+            dt = GetExcelData(bad, AmazonReportRequestMode.B2B_SalesReport, "S1", from, to, out error);
             Assert.Null(dt);
             Assert.StartsWith("Unable to extract zip file", error);
+            foreach (string zip in new[] { good, bad })
+                Directory.Delete(Path.GetDirectoryName(zip), true);
         }
 
         [Fact]
