@@ -72,6 +72,7 @@ namespace Stubs
                     return;
                 Add("https://api.exotel.in", ExotelStandIn.Handle);
                 Add("https://app.messageautosender.com", WhatsAppStandIn.Handle);
+                Add("https://mws.amazonservices.in", MwsServer.Handle);
 
                 var probe = new TcpListener(IPAddress.Loopback, 0);
                 probe.Start();
