@@ -78,6 +78,9 @@ namespace Stubs
                 m_Listener = new HttpListener();
                 m_Listener.Prefixes.Add("http://127.0.0.1:" + Port + "/");
                 m_Listener.Start();
+                Add("https://einvapi.charteredinfo.com", GspStandIn.EInvApi);
+                Add("https://gstapi.charteredinfo.com", GspStandIn.GstApi);
+                Add("http://43.245.85.152:9050", CbmsStandIn.Handle);
                 var t = new Thread(Serve) { IsBackground = true };
                 t.Start();
             }

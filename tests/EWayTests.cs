@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Text;
 using Integration;
+using Newtonsoft.Json.Linq;
+using Stubs;
 using Xunit;
 using EWay = Integration.GSPIntegrationService.TaxPro.EWay;
 
@@ -10,6 +13,16 @@ namespace Integration.Tests
 {
     public class EWayTests
     {
+        internal const string Gstin = "27AAAAA0000A1Z5", User = "acme_ewb", Pwd = "Ewb@123";
+
+        public EWayTests()
+        {
+            StandInServer.Install();
+            GspStandIn.Reset();
+            GspStandIn.SeedAsp("YOUR_ASP_ID", "YOUR_ASP_PASSWORD");
+            GspStandIn.SeedAccount(Gstin, User, Pwd);
+        }
+
         internal static EWay.EWayDataInput Bill(string vno, int party_state_code)
         {
             var b = new EWay.EWayDataInput
@@ -33,11 +46,13 @@ namespace Integration.Tests
         }
 
         [Fact]
-        public void GetEWayBills_builds_upload_and_reports_bad_state_code()
+        public void GetEWayBills_builds_upload_and_reports_bad_state_code_and_unit()
         {
             var dtResult = new DataTable();
             string error;
-            var main = EWay.GetEWayBills(new List<EWay.EWayDataInput> { Bill("S-1", 29), Bill("S-2", 0) }, dtResult, ProjectMode.Calveria, out error);
+            var bad = Bill("S-2", 0);
+            bad.detail[0].unit_name = "dozen";
+            var main = EWay.GetEWayBills(new List<EWay.EWayDataInput> { Bill("S-1", 29), bad }, dtResult, ProjectMode.Calveria, out error);
 
             Assert.Equal("", error);
             Assert.Equal(2, main.billLists.Count);
@@ -48,9 +63,104 @@ namespace Integration.Tests
             Assert.Equal(7318, first.mainHsnCode);
             Assert.Equal(0.5, first.OthValue);
             Assert.Equal(1180.5, first.totInvValue);
+            var rows = dtResult.Rows.Cast<DataRow>().Select(r => r["bill_no"] + ": " + r["response"]).ToArray();
+            Assert.Equal(new[] { "S-2: Invalid To State Code", "S-2, Item: Widget large: Invalid Unit: DOZEN" }, rows);
+            Assert.True(GSPIntegrationService.GetDefaultItemUnits(true).ContainsKey("Default"));
+            Assert.False(GSPIntegrationService.GetDefaultItemUnits(false).ContainsKey("Default"));
+        }
+
+        internal static string Token()
+        {
+            var ret = EWay.GetToken(Gstin, User, Pwd);
+            Assert.Equal(IntegrationReturnCode.Ok, ret.ReturnCode);
+            return ret.Message;
+        }
+
+        static IntegrationRetObject Generate(string token, DataTable dtResult, params string[] vnos)
+        {
+            string error;
+            var main = EWay.GetEWayBills(vnos.Select(v => Bill(v, 29)).ToList(), new DataTable(), ProjectMode.Calveria, out error);
+            return EWay.GenerateEWayBill("Acme Traders", token, main, dtResult, "", User, Pwd);
+        }
+
+        [Fact]
+        public void GetToken_logs_in_with_the_eway_account()
+        {
+            Assert.False(string.IsNullOrWhiteSpace(Token()));
+        }
+
+        [Fact]
+        public void GenerateEWayBill_returns_numbers_and_pdfs()
+        {
+            var dtResult = new DataTable();
+            var ret = Generate(Token(), dtResult, "S-1");
+
+            Assert.Equal(IntegrationReturnCode.Ok, ret.ReturnCode);
             var row = Assert.Single(dtResult.Rows.Cast<DataRow>());
-            Assert.Equal("S-2", row["bill_no"]);
-            Assert.Equal("Invalid To State Code", row["response"]);
+            string no = (string)row["eway_bill_no"];
+            Assert.Matches("^[0-9]{12}$", no);
+            Assert.StartsWith("Success|", (string)row["response"]);
+            var res = (JObject)JArray.Parse(ret.JsonDataTable).Single();
+            Assert.Equal(no, (string)res["eway_bill_no"]);
+            Assert.True((bool)res["Success"]);
+            string pdf = Encoding.ASCII.GetString(Assert.Single(ret.ListDocumentFile));
+            Assert.StartsWith("%PDF", pdf);
+            Assert.Contains(no, pdf);
+            Assert.True(System.IO.File.Exists((string)res["eway_mail_pdfPath"]));
+        }
+
+        static EWay.CancelEWayInput Cancel(string token, string no, DateTime cancel_date)
+        {
+            var c = new EWay.CancelEWayInput { userGstin = Gstin, token = token, eway_user_name = User, eway_password = Pwd };
+            c.detail.Add(new EWay.CancelEWayInput.DetailInfo { eway_bill_no = no, vno = "S-1", vid = "VS-1", eway_cancel_date = cancel_date });
+            return c;
+        }
+
+        [Fact]
+        public void CancelEWayBill_cancels_a_live_bill()
+        {
+            string token = Token();
+            var gen = new DataTable();
+            Generate(token, gen, "S-1");
+            string no = (string)gen.Rows[0]["eway_bill_no"];
+
+            var dtResult = new DataTable();
+            var ret = EWay.CancelEWayBill(Cancel(token, no, IntegrationConvert.DBMinimumDate), dtResult);
+
+            Assert.Equal(IntegrationReturnCode.Ok, ret.ReturnCode);
+            Assert.Equal(no, dtResult.Rows[0]["eway_bill_no"]);
+            Assert.StartsWith("Success|", (string)dtResult.Rows[0]["response"]);
+            Assert.Single(JArray.Parse(ret.JsonDataTable));
+        }
+
+        [Fact]
+        public void CancelEWayBill_refuses_a_second_cancel()
+        {
+            string token = Token();
+            var gen = new DataTable();
+            Generate(token, gen, "S-1");
+            string no = (string)gen.Rows[0]["eway_bill_no"];
+            EWay.CancelEWayBill(Cancel(token, no, IntegrationConvert.DBMinimumDate), new DataTable());
+
+            var dtResult = new DataTable();
+            EWay.CancelEWayBill(Cancel(token, no, IntegrationConvert.DBMinimumDate), dtResult);
+            EWay.CancelEWayBill(Cancel(token, no, DateTime.Today), dtResult);
+
+            Assert.StartsWith("Error: Resp is null", (string)dtResult.Rows[0]["response"]);
+            Assert.Contains("cancelled", (string)dtResult.Rows[0]["response"]);
+            Assert.Equal("Error: EWay bill already Canceled", dtResult.Rows[1]["response"]);
+        }
+
+        [Fact]
+        public void Logins_refused_wrong_eway_password_and_blank_gstn_user()
+        {
+            var ret = EWay.GetToken(Gstin, User, "wrong");
+            Assert.Equal(IntegrationReturnCode.Error, ret.ReturnCode);
+            Assert.Equal("Access token not found.", ret.Message);
+
+            ret = GSPIntegrationService.TaxPro.GSTR3B.UploadGSTR3B(Gstin, "t", "{}", "2026-07-31 00:00:00", "", "");
+            Assert.Equal(IntegrationReturnCode.Error, ret.ReturnCode);
+            Assert.Equal("Error: GSTN User Name is blank", ret.Message);
         }
     }
 }
