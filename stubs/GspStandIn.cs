@@ -156,10 +156,10 @@ namespace Stubs
             do
                 no = m_Random.Next(100000, 999999).ToString() + m_Random.Next(0, 999999).ToString("D6");
             while (m_Bills.ContainsKey(no));
-            // One day for each 200 km or part of it, to midnight of the last day.
+            // One day for each 200 km or part of it; the first day runs to midnight after the day of generation.
             int days = Math.Max(1, (int)Math.Ceiling(((double?)body["transDistance"] ?? 0) / 200));
             var now = DateTime.Now;
-            var b = new Bill { gstin = gstin, eway_bill_no = no, eway_bill_date = now, valid_upto = now.Date.AddDays(days).AddSeconds(-1), body = body };
+            var b = new Bill { gstin = gstin, eway_bill_no = no, eway_bill_date = now, valid_upto = now.Date.AddDays(days + 1).AddSeconds(-1), body = body };
             m_Bills[no] = b;
             return StandInReply.Json(new
             {
