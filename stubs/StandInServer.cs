@@ -73,6 +73,9 @@ namespace Stubs
                 Add("https://api.exotel.in", ExotelStandIn.Handle);
                 Add("https://app.messageautosender.com", WhatsAppStandIn.Handle);
                 Add("https://mws.amazonservices.in", MwsServer.Handle);
+                Add("https://einvapi.charteredinfo.com", GspStandIn.EInvApi);
+                Add("https://gstapi.charteredinfo.com", GspStandIn.GstApi);
+                Add("http://43.245.85.152:9050", CbmsStandIn.Handle);
 
                 var probe = new TcpListener(IPAddress.Loopback, 0);
                 probe.Start();
