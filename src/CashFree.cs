@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Runtime.Serialization;
@@ -45,6 +46,9 @@ public static class CashFree {
         // The production host is always used here; the sandbox base in GetURL is reached only by
         // changing this argument.
         string url = GetURL(urltype, production : true);
+        // GET requests carry no body: the members of dataString's JSON go in the query instead.
+        if (urltype == url_type.GetBalance || urltype == url_type.GetBeneficieryID)
+            url += "?" + string.Join("&", JObject.Parse(dataString).Properties().Select(p => p.Name + "=" + System.Uri.EscapeDataString((string)p.Value)));
         string result = string.Empty;
 
         WebResponse response = null;
@@ -77,14 +81,17 @@ public static class CashFree {
                 req.Headers.Add("Authorization", token);
             }
 
-            // ContentLength has to be set before GetRequestStream is called, and the body written
-            // afterwards must match it.
-            req.ContentLength = dataString.Length;
-            // Disposing the writer closes the request stream, which must happen before GetResponse
-            // is called.
-            using (StreamWriter writer = new StreamWriter(req.GetRequestStream()))
+            // Only POST writes the body. ContentLength has to be set before GetRequestStream is
+            // called, and the body written afterwards must match it.
+            if (req.Method == "POST")
             {
-                writer.Write(dataString);
+                req.ContentLength = dataString.Length;
+                // Disposing the writer closes the request stream, which must happen before GetResponse
+                // is called.
+                using (StreamWriter writer = new StreamWriter(req.GetRequestStream()))
+                {
+                    writer.Write(dataString);
+                }
             }
 
             result = string.Empty;
@@ -152,8 +159,9 @@ public static class CashFree {
 
         // Only the exact string "SUCCESS" counts as success. Any other status, or a missing one,
         // becomes an Error carrying obj.message.
+        // On success the token from data.token is placed in JsonDataTable for the calls that follow.
         if (obj.status == "SUCCESS")
-            return new IntegrationRetObject(IntegrationReturnCode.Ok, "");
+            return new IntegrationRetObject(IntegrationReturnCode.Ok, "") { JsonDataTable = (string)obj.data.token };
         
         ABLogger.LogException(MethodBase.GetCurrentMethod(), null, "Cash Free Get Token Failure : " + json_response, "");
         return new IntegrationRetObject(IntegrationReturnCode.Error, "Error: " + obj.message);
