@@ -78,6 +78,12 @@ namespace Stubs
                 m_Listener = new HttpListener();
                 m_Listener.Prefixes.Add("http://127.0.0.1:" + Port + "/");
                 m_Listener.Start();
+                Add("https://payout-api.cashfree.com/", CashFreePayouts.Handle);
+                Add("https://securegw-edc.paytm.in/", PaytmEdc.Handle);
+                Add("https://securegw-stage.paytm.in/", PaytmEdc.Handle);
+                Add("https://api.razorpay.com/", Razorpay.HandleApi);
+                Add("https://ifsc.razorpay.com/", Razorpay.HandleIFSC);
+                Add("https://apibankingone.icicibank.com/", IciciBank.Handle);
                 var t = new Thread(Serve) { IsBackground = true };
                 t.Start();
             }
