@@ -82,10 +82,10 @@ public static class CashFree {
             }
 
             // Only POST writes the body. ContentLength has to be set before GetRequestStream is
-            // called, and the body written afterwards must match it.
+            // called, and the body written afterwards must match it in UTF-8 bytes.
             if (req.Method == "POST")
             {
-                req.ContentLength = dataString.Length;
+                req.ContentLength = System.Text.Encoding.UTF8.GetByteCount(dataString);
                 // Disposing the writer closes the request stream, which must happen before GetResponse
                 // is called.
                 using (StreamWriter writer = new StreamWriter(req.GetRequestStream()))

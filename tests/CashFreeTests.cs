@@ -35,9 +35,9 @@ namespace Integration.Tests
         [Fact]
         public void AddBeneficiery_stores_the_beneficiary()
         {
-            var info = new CashFree.AddBeneficieryInfo { beneId = "B2", name = "Asha", bankAccount = "998877", ifsc = "HDFC0000240", phone = "9800000000" };
+            var info = new CashFree.AddBeneficieryInfo { beneId = "B2", name = "Asha Rané", bankAccount = "998877", ifsc = "HDFC0000240", phone = "9800000000" };
             Assert.Equal(IntegrationReturnCode.Ok, CashFree.AddBeneficiery(info, setup).ReturnCode);
-            Assert.Equal("Asha", (string)client.beneficiaries["B2"]["name"]);
+            Assert.Equal("Asha Rané", (string)client.beneficiaries["B2"]["name"]);
             Assert.Equal("998877", (string)client.beneficiaries["B2"]["bankAccount"]);
         }
 
