@@ -76,6 +76,12 @@ namespace Stubs
                 Add("https://einvapi.charteredinfo.com", GspStandIn.EInvApi);
                 Add("https://gstapi.charteredinfo.com", GspStandIn.GstApi);
                 Add("http://43.245.85.152:9050", CbmsStandIn.Handle);
+                Add("https://payout-api.cashfree.com", CashFreePayouts.Handle);
+                Add("https://securegw-edc.paytm.in", PaytmEdc.Handle);
+                Add("https://securegw-stage.paytm.in", PaytmEdc.Handle);
+                Add("https://api.razorpay.com", Razorpay.HandleApi);
+                Add("https://ifsc.razorpay.com", Razorpay.HandleIFSC);
+                Add("https://apibankingone.icicibank.com", IciciBank.Handle);
 
                 var probe = new TcpListener(IPAddress.Loopback, 0);
                 probe.Start();
