@@ -18,16 +18,23 @@ namespace Stubs
 {
     public class MwsOrder
     {
-        public string seller_id, marketplace_id, order_id, buyer_name, status = "Shipped";
+        public string seller_id, marketplace_id, order_id, buyer_name, buyer_email, payment_method, status = "Shipped";
         public DateTime purchase_date;
+        public MwsAddress shipping_address;
         public List<MwsOrderItem> items = new List<MwsOrderItem>();
+    }
+
+    public class MwsAddress
+    {
+        public string address_line1, address_line2, address_line3, city, state_or_region, postal_code, county, phone;
     }
 
     public class MwsOrderItem
     {
-        public string sku, title;
+        public string sku, title, asin, destination_type;
         public int qty;
         public decimal price, tax;
+        public decimal? promotion_discount;
     }
 
     public class MwsSupply
@@ -91,14 +98,14 @@ namespace Stubs
         }
 
         /// <summary>The report is ready: the request turns _DONE_; gives the generated report id.</summary>
-        public static string AttachReport(string request_id, string content)
+        public static string AttachReport(string request_id, byte[] content)
         {
             lock (m_Requests)
             {
                 ReportRequest r = m_Requests.Single(x => x.id == request_id);
                 r.status = "_DONE_";
                 r.generated_id = NextId();
-                r.content = Encoding.UTF8.GetBytes(content);
+                r.content = content;
                 return r.generated_id;
             }
         }
@@ -165,8 +172,11 @@ namespace Stubs
                     new XElement("OrderType", "StandardOrder"),
                     new XElement("MarketplaceId", o.marketplace_id),
                     new XElement("BuyerName", o.buyer_name),
+                    Set("BuyerEmail", o.buyer_email),
+                    Set("PaymentMethod", o.payment_method),
                     new XElement("NumberOfItemsShipped", o.status == "Shipped" ? o.items.Sum(i => i.qty) : 0),
-                    Money("OrderTotal", o.items.Sum(i => i.price + i.tax))));
+                    Money("OrderTotal", o.items.Sum(i => i.price + i.tax)),
+                    Address(o.shipping_address)));
             return Page("ListOrders", seller, "Orders", orders.ToList());
         }
 
@@ -176,13 +186,16 @@ namespace Stubs
             if (o == null)
                 return Error(400, "InvalidParameterValue", "Invalid AmazonOrderId: " + order_id);
             var items = o.items.Select((i, n) => new XElement("OrderItem",
+                Set("ASIN", i.asin),
                 new XElement("SellerSKU", i.sku),
                 new XElement("OrderItemId", o.order_id + "-" + (n + 1)),
                 new XElement("Title", i.title),
                 new XElement("QuantityOrdered", i.qty),
                 new XElement("QuantityShipped", o.status == "Shipped" ? i.qty : 0),
                 Money("ItemPrice", i.price),
-                Money("ItemTax", i.tax)));
+                Money("ItemTax", i.tax),
+                i.promotion_discount == null ? null : Money("PromotionDiscount", i.promotion_discount.Value),
+                Set("DestinationType", i.destination_type)));
             return Reply("ListOrderItems", new XElement("ListOrderItemsResult", new XElement("AmazonOrderId", order_id), new XElement("OrderItems", items)));
         }
 
@@ -252,7 +265,8 @@ namespace Stubs
             if (items.Count > m_PageSize)
             {
                 string token = Guid.NewGuid().ToString("N");
-                m_Tokens[token] = new Token { seller_id = seller, action = action + "ByNextToken", wrapper = wrapper, rest = items.Skip(m_PageSize).ToList() };
+                string next_action = action.EndsWith("ByNextToken", StringComparison.Ordinal) ? action : action + "ByNextToken";
+                m_Tokens[token] = new Token { seller_id = seller, action = next_action, wrapper = wrapper, rest = items.Skip(m_PageSize).ToList() };
                 result.Add(new XElement("NextToken", token));
             }
             var page = items.Take(m_PageSize);
@@ -282,6 +296,19 @@ namespace Stubs
         static string Date(DateTime value)
         {
             return value.ToUniversalTime().ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", CultureInfo.InvariantCulture);
+        }
+
+        // An element for a seeded value, none where it was not set.
+        static XElement Set(string name, string value)
+        {
+            return value == null ? null : new XElement(name, value);
+        }
+
+        static XElement Address(MwsAddress a)
+        {
+            return a == null ? null : new XElement("ShippingAddress",
+                Set("AddressLine1", a.address_line1), Set("AddressLine2", a.address_line2), Set("AddressLine3", a.address_line3),
+                Set("City", a.city), Set("County", a.county), Set("StateOrRegion", a.state_or_region), Set("PostalCode", a.postal_code), Set("Phone", a.phone));
         }
 
         static XElement Money(string name, decimal amount)

@@ -4,6 +4,7 @@ using System.Data;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Text;
 using Stubs;
 using Xunit;
 using static Integration.AmazonIntegration;
@@ -43,9 +44,19 @@ namespace Integration.Tests
         [Fact]
         public void GetOrderList_pages_orders_with_items_and_leaves_out_cancelled()
         {
+            MwsOrder shipped = Order("O-3", new DateTime(2021, 3, 3));
+            shipped.buyer_email = "o3@marketplace.example";
+            shipped.payment_method = "COD";
+            shipped.shipping_address = new MwsAddress
+            {
+                address_line1 = "12 MG Road", address_line2 = "Camp", address_line3 = "Gate 2", city = "Pune", state_or_region = "MH", postal_code = "411001", county = "Haveli", phone = "9800000001"
+            };
+            shipped.items[0].asin = "B000O3";
+            shipped.items[0].promotion_discount = 20;
             foreach (var o in new[] { Order("O-1", new DateTime(2021, 3, 1)), Order("O-2", new DateTime(2021, 3, 2), "Canceled"),
-                Order("O-3", new DateTime(2021, 3, 3)), Order("O-4", new DateTime(2021, 4, 2)) })
+                shipped, Order("O-4", new DateTime(2021, 4, 2)) })
                 MwsServer.SeedOrder(o);
+            MwsServer.m_PageSize = 1;
 
             AmazonOrderResp r = GetOrderList(m_Setup, new DateTime(2021, 3, 1), new DateTime(2021, 4, 1));
 
@@ -53,8 +64,14 @@ namespace Integration.Tests
             Assert.Equal("3 Order found", r.Message);
             Assert.Equal(new[] { "O-1", "O-3" }, r.lstOrders.Select(o => o.ord.RefVNo));
             Assert.Equal(236, r.lstOrders[0].ord.OrderTotal);
+            Assert.Null(r.lstOrders[0].ord.ShippingAddress);
+            AmazonOrderHeader h = r.lstOrders[1].ord;
+            Assert.Equal(new[] { "o3@marketplace.example", "COD" }, new[] { h.BuyerEmail, h.PaymentMethod });
+            Assert.Equal(string.Join(Environment.NewLine, "12 MG Road Camp Gate 2", "Pune MH 411001", "Haveli", "Ph: 9800000001"), h.ShippingAddress);
             var item = Assert.Single(r.lstOrders[1].lstOrderItem);
             Assert.Equal("SKU-O-3", item.SellerSKU);
+            Assert.Equal("B000O3", item.ASIN);
+            Assert.Equal(20, item.PromotionDiscount);
             Assert.Equal(200, item.ItemPrice);
             Assert.Equal(36, item.ItemTax);
             Assert.Equal(2, item.QuantityShipped);
@@ -116,7 +133,7 @@ namespace Integration.Tests
             Assert.Equal(IntegrationReturnCode.Error, r.ReturnCode);
             Assert.Equal("_SUBMITTED_", r.JsonDataTable);
 
-            string report_id = MwsServer.AttachReport(info.ReportRequestId, "data");
+            string report_id = MwsServer.AttachReport(info.ReportRequestId, Encoding.UTF8.GetBytes("data"));
             r = GetRequestStatus(info.ReportRequestId);
             Assert.Equal(IntegrationReturnCode.Ok, r.ReturnCode);
             Assert.Equal(report_id, r.Message);
@@ -126,7 +143,7 @@ namespace Integration.Tests
         public void GetReport_writes_the_report_under_AmazonReport()
         {
             string request_id = MwsServer.SeedRequest("S1", B2B, DateTime.Now, DateTime.Today, DateTime.Today);
-            string report_id = MwsServer.AttachReport(request_id, "a,b\n1,2\n");
+            string report_id = MwsServer.AttachReport(request_id, Encoding.UTF8.GetBytes("a,b\n1,2\n"));
 
             IntegrationRetObject r = GetReport(report_id, "csv");
 
@@ -135,10 +152,10 @@ namespace Integration.Tests
             Assert.Equal("a,b\n1,2\n", File.ReadAllText(r.JsonDataTable));
         }
 
-        static string Tsv(params string[] rows)
+        static byte[] Tsv(params string[] rows)
         {
-            return "settlement-id\tsettlement-start-date\tsettlement-end-date\tdeposit-date\ttotal-amount\torder-id\tamount-type\tamount-description\tamount\n"
-                + string.Join("\n", rows.Select(r => r.Replace('|', '\t')));
+            return Encoding.UTF8.GetBytes("settlement-id\tsettlement-start-date\tsettlement-end-date\tdeposit-date\ttotal-amount\torder-id\tamount-type\tamount-description\tamount\n"
+                + string.Join("\n", rows.Select(r => r.Replace('|', '\t'))));
         }
 
         [Fact]
@@ -170,33 +187,35 @@ namespace Integration.Tests
             Assert.Equal(-25, s.detail[2].amount);
         }
 
-        static string Zip(string entry, string text)
+        // A GST sales report as the stand-in serves it: a zip holding the report's CSV.
+        static string DownloadZip(string entry, string text)
         {
-            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            string zip = Path.Combine(dir, "report.zip");
-            using (var z = ZipFile.Open(zip, ZipArchiveMode.Create))
+            var bytes = new MemoryStream();
+            using (var z = new ZipArchive(bytes, ZipArchiveMode.Create))
             using (var w = new StreamWriter(z.CreateEntry(entry).Open()))
                 w.Write(text);
-            return zip;
+            string report_id = MwsServer.AttachReport(MwsServer.SeedRequest("S1", B2B, DateTime.Now, DateTime.Today, DateTime.Today), bytes.ToArray());
+            return GetReport(report_id).JsonDataTable;
         }
 
         [Fact]
-        public void GetExcelData_reads_the_sales_csv_from_the_zip()
+        public void GetExcelData_reads_the_sales_csv_from_the_downloaded_zip()
         {
             DateTime from = new DateTime(2021, 3, 1), to = new DateTime(2021, 3, 31);
-            string error, good = Zip("GST_MTR_B2B_CUSTOM-S1-2021_03_01-2021_03_31.csv", "Invoice Number,Invoice Amount\nINV-1,118\nINV-2,236\n");
+            string error, good = DownloadZip("GST_MTR_B2B_CUSTOM-S1-2021_03_01-2021_03_31.csv", "Invoice Number,Invoice Amount\nINV-1,118\nINV-2,236\n");
             DataTable dt = GetExcelData(good, AmazonReportRequestMode.B2B_SalesReport, "S1", from, to, out error);
+            File.Delete(good);
+            File.Delete(Path.Combine(Path.GetDirectoryName(good), "GST_MTR_B2B_CUSTOM-S1-2021_03_01-2021_03_31.csv"));
 
             Assert.Equal("", error);
             Assert.Equal(new[] { "INV-1", "INV-2" }, dt.Rows.Cast<DataRow>().Select(x => x["Invoice Number"]));
 
-            string bad = Zip("GST_MTR_B2C_CUSTOM-S1-2021_03_01-2021_03_31.csv", "Invoice Number\nINV-3\n");
+            string bad = DownloadZip("GST_MTR_B2C_CUSTOM-S1-2021_03_01-2021_03_31.csv", "Invoice Number\nINV-3\n");
             dt = GetExcelData(bad, AmazonReportRequestMode.B2B_SalesReport, "S1", from, to, out error);
+            File.Delete(bad);
+            File.Delete(Path.Combine(Path.GetDirectoryName(bad), "GST_MTR_B2C_CUSTOM-S1-2021_03_01-2021_03_31.csv"));
             Assert.Null(dt);
             Assert.StartsWith("Unable to extract zip file", error);
-            foreach (string zip in new[] { good, bad })
-                Directory.Delete(Path.GetDirectoryName(zip), true);
         }
 
         [Fact]
