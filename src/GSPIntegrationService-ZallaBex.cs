@@ -75,7 +75,7 @@ namespace Integration
                 {
                     System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
-                    byte[] bytes = System.Text.Encoding.ASCII.GetBytes(dataString);
+                    byte[] bytes = System.Text.Encoding.UTF8.GetBytes(dataString);
                     WebRequest request = WebRequest.Create(url);
                     request.Timeout = 12000000;
                     request.ContentType = "application/json";
@@ -83,7 +83,7 @@ namespace Integration
 
                     if (dataString.Length > 0)
                     {
-                        request.ContentLength = dataString.Length;
+                        request.ContentLength = bytes.Length;
                         requestStream = request.GetRequestStream();
                         requestStream.Write(bytes, 0, bytes.Length);
                         requestStream.Close();

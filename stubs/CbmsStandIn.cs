@@ -10,9 +10,9 @@ namespace Stubs
     public static class CbmsStandIn
     {
         static readonly Dictionary<string, string> m_Users = new Dictionary<string, string>();
-        // key seller_pan|fiscal_year|invoice number
-        static readonly HashSet<string> m_Bills = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-        static readonly HashSet<string> m_Returns = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+        // key seller_pan|fiscal_year|invoice number, value the bill as it was posted
+        public static readonly Dictionary<string, JObject> m_Bills = new Dictionary<string, JObject>(StringComparer.OrdinalIgnoreCase);
+        static readonly Dictionary<string, JObject> m_Returns = new Dictionary<string, JObject>(StringComparer.OrdinalIgnoreCase);
 
         public static void Reset()
         {
@@ -49,11 +49,14 @@ namespace Stubs
                 || string.IsNullOrWhiteSpace(date) || string.IsNullOrWhiteSpace((string)b["buyer_name"]) || b["total_sales"] == null)
                 return Code(104);
             // A return must name a bill already saved.
-            if (is_return && !m_Bills.Contains(seller_pan + "|" + fiscal_year + "|" + (string)b["ref_invoice_number"]))
+            if (is_return && !m_Bills.ContainsKey(seller_pan + "|" + fiscal_year + "|" + (string)b["ref_invoice_number"]))
                 return Code(104);
 
-            if (!(is_return ? m_Returns : m_Bills).Add(seller_pan + "|" + fiscal_year + "|" + number))
+            Dictionary<string, JObject> saved = is_return ? m_Returns : m_Bills;
+            string key = seller_pan + "|" + fiscal_year + "|" + number;
+            if (saved.ContainsKey(key))
                 return Code(101);
+            saved[key] = b;
             return Code(200);
         }
     }

@@ -19,7 +19,7 @@ namespace Integration.Tests
             return new NepalCBMS.BillInput
             {
                 username = "acme_cbms", password = password, seller_pan = "301234567", buyer_pan = "609876543",
-                buyer_name = "Beta Stores", fiscal_year = "2077.078", invoice_number = "S-1", invoice_date = "2077.10.15",
+                buyer_name = "बिटा स्टोर्स", fiscal_year = "2077.078", invoice_number = "S-1", invoice_date = "2077.10.15",
                 total_sales = 1130, taxable_sales_vat = 1000, vat = 130, isrealtime = true, datetimeClient = new DateTime(2021, 1, 28)
             };
         }
@@ -30,6 +30,7 @@ namespace Integration.Tests
             var ret = NepalCBMS.PostBill(Bill("Cbms@123"));
 
             Assert.Equal(IntegrationReturnCode.Ok, ret.ReturnCode);
+            Assert.Equal("बिटा स्टोर्स", (string)CbmsStandIn.m_Bills["301234567|2077.078|S-1"]["buyer_name"]);
         }
 
         [Fact]
