@@ -48,7 +48,7 @@ public static class CashFree {
         string url = GetURL(urltype, production : true);
         // GET requests carry no body: the members of dataString's JSON go in the query instead.
         if (urltype == url_type.GetBalance || urltype == url_type.GetBeneficieryID)
-            url += "?" + string.Join("&", JObject.Parse(dataString).Properties().Select(p => p.Name + "=" + System.Uri.EscapeDataString((string)p.Value)));
+            url += "?" + string.Join("&", JObject.Parse(dataString).Properties().Select(p => p.Name + "=" + System.Uri.EscapeDataString((string)p.Value ?? "")));
         string result = string.Empty;
 
         WebResponse response = null;

@@ -75,6 +75,7 @@ namespace Integration.Tests
             Assert.Equal("Error: Beneficiary Id already exists", dup.Message);
 
             Assert.Equal("Error: Beneficiary does not exist", CashFree.GetBeneficieryID("0012 3456", "HDFC0000240", setup).Message);
+            Assert.Equal("Error: Beneficiary does not exist", CashFree.GetBeneficieryID(null, "SBIN0000300", setup).Message);
             ret = CashFree.Transfer(new CashFree.TransferInfo { beneId = "NOPE", amount = 10, transferId = "T2" }, setup);
             Assert.Equal("Error: Beneficiary does not exist", ret.Message);
             Assert.Equal(5000, client.balance);
