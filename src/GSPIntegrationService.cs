@@ -313,10 +313,12 @@ namespace Integration
                 string pwd = "YOUR_ASP_PASSWORD";
 
                 // GSTN must not be null even for aspAPIBal, whose address never uses it, because
-                // Replace is called on it for every urltype. Only apostrophes are stripped. Every
-                // other value is appended to the query as given, so callers must pass values with
-                // no characters such as '&', '=' or '#' that would change the query's meaning.
+                // Replace is called on it for every urltype. Only apostrophes are stripped. The user
+                // names and passwords are escaped, so characters such as '&', '=' or '#' reach the GSP.
                 GSTN = GSTN.Replace("'", "");
+                EwayUserName = Uri.EscapeDataString(EwayUserName ?? "");
+                EwayPassword = Uri.EscapeDataString(EwayPassword ?? "");
+                if (GSTNusername != null) GSTNusername = Uri.EscapeDataString(GSTNusername);
 
 
                 string url_einvapi = "https://einvapi.charteredinfo.com";

@@ -87,6 +87,9 @@ namespace Integration.Tests
         public void GetToken_logs_in_with_the_eway_account()
         {
             Assert.False(string.IsNullOrWhiteSpace(Token()));
+            GspStandIn.SeedAccount(Gstin, "vatva&co", "Vatva#2026&+%=");
+            var ret = EWay.GetToken(Gstin, "vatva&co", "Vatva#2026&+%=");
+            Assert.Equal(IntegrationReturnCode.Ok, ret.ReturnCode);
         }
 
         [Fact]
