@@ -464,10 +464,9 @@ namespace Integration
                         ret_val = url_gstapi + "/taxpayerapi/dec/v1.0/returns/gstr2b?action=GET2B&aspid=" + aspid + "&password=" + pwd + "&gstin=" + GSTN + "&username=" + GSTNusername + "&authtoken=" + authkey + "&rtnprd=" + ret_period + "&ret_period=" + ret_period;
                         break;
                     case urlType.GSTR3BFile:
-                        // Unlike every other case, this address carries no aspid, password,
-                        // username or authtoken, only gstin and ret_period, and its path puts
-                        // "dec" before "taxpayerapi".
-                        ret_val = url_gstapi + "/dec/taxpayerapi/v0.3/returns/gstr3b?gstin=" + GSTN + "&ret_period=" + ret_period;
+                        if (GSTNusername == "")
+                            return "Error: GSTN User Name is blank";
+                        ret_val = url_gstapi + "/taxpayerapi/dec/v0.3/returns/gstr3b?action=RETFILE&aspid=" + aspid + "&password=" + pwd + "&gstin=" + GSTN + "&username=" + GSTNusername + "&authtoken=" + authkey + "&ret_period=" + ret_period;
                         break;
                     default:
                         break;

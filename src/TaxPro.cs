@@ -515,6 +515,10 @@ namespace Integration {
 					if (url_file.StartsWith("Error")) return new IntegrationRetObject(IntegrationReturnCode.Error, url_file);
 					string returnString_file = TaxPro.postData(url_file, "", TaxPro.requestType.Get);
 
+					if (string.IsNullOrWhiteSpace(returnString_file) || !returnString_file.Contains("ack_num")) {
+						return new IntegrationRetObject(IntegrationReturnCode.Error, "Unable to file [File GSTR3B]");
+					}
+
 					return new IntegrationRetObject(IntegrationReturnCode.Ok, "");
 				}
 

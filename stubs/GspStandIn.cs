@@ -219,8 +219,12 @@ namespace Stubs
                 m_Returns[r.Query["gstin"] + "|" + r.Query["ret_period"]] = r.Text;
                 return StandInReply.Json(new { status = 1, data = new { reference_id = Guid.NewGuid().ToString() } });
             }
-            if (r.Path == "/dec/taxpayerapi/v0.3/returns/gstr3b" && r.Method == "GET")
+            if (r.Path == "/taxpayerapi/dec/v0.3/returns/gstr3b" && r.Query["action"] == "RETFILE" && r.Method == "GET")
             {
+                if (!AspOk(r))
+                    return Error(100, "Invalid aspid or password");
+                if (!TokenOk(r))
+                    return Error(238, "Invalid auth token");
                 string key = r.Query["gstin"] + "|" + r.Query["ret_period"];
                 if (!m_Returns.ContainsKey(key))
                     return Error(404, "No saved return for this period");

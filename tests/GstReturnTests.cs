@@ -145,10 +145,16 @@ namespace Integration.Tests
             string token = GspStandIn.OpenSession(Gstin, GstnUser);
             GSTR3B.UploadGSTR3B(Gstin, token, SaveOf(GSTR3B.GetData(Figures())).ClassToJson(), ToDate, "", GstnUser);
 
+            var made_up = GSTR3B.FileGSTR3B(Gstin, "made-up", "2026-07-01 00:00:00", ToDate, "", GstnUser);
+            Assert.Equal(new object[] { IntegrationReturnCode.Error, "Unable to file [File GSTR3B]" }, new object[] { made_up.ReturnCode, made_up.Message });
+            Assert.False(GspStandIn.Filed(Gstin, "072026"));
+
             var ret = GSTR3B.FileGSTR3B(Gstin, token, "2026-07-01 00:00:00", ToDate, "", GstnUser);
 
             Assert.Equal(IntegrationReturnCode.Ok, ret.ReturnCode);
             Assert.True(GspStandIn.Filed(Gstin, "072026"));
+            Assert.Equal(IntegrationReturnCode.Error, GSTR3B.FileGSTR3B(Gstin, token, "2026-08-01 00:00:00", "2026-08-31 00:00:00", "", GstnUser).ReturnCode);
+            Assert.False(GspStandIn.Filed(Gstin, "082026"));
         }
     }
 }
