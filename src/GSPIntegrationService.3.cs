@@ -162,12 +162,12 @@ namespace Integration
 
                             if (!string.IsNullOrWhiteSpace(dataInput.SellerDtls.Ph) && (dataInput.SellerDtls.Ph.Length < 6 || dataInput.SellerDtls.Ph.Length > 12))
                                 eInvErrMsg = eInvErrMsg + "Location Phone length should between 6 to 12 only " + System.Environment.NewLine;
-                            else
+                            else if (string.IsNullOrWhiteSpace(dataInput.SellerDtls.Ph))
                                 dataInput.SellerDtls.Ph = null;
 
                             if (!string.IsNullOrWhiteSpace(dataInput.SellerDtls.Em) && (dataInput.SellerDtls.Em.Length < 6 || dataInput.SellerDtls.Em.Length > 100))
                                 eInvErrMsg = eInvErrMsg + "Location Email length should between 6 to 100 only " + System.Environment.NewLine;
-                            else
+                            else if (string.IsNullOrWhiteSpace(dataInput.SellerDtls.Em))
                                 dataInput.SellerDtls.Em = null;
 
                             dataInput.BuyerDtls.Gstin = invoice.party_gst_no;/*Mandatory*/
@@ -199,13 +199,13 @@ namespace Integration
                             dataInput.BuyerDtls.Ph = invoice.party_phone;
                             if (!string.IsNullOrWhiteSpace(dataInput.BuyerDtls.Ph) && (dataInput.BuyerDtls.Ph.Length < 6 || dataInput.BuyerDtls.Ph.Length > 12))
                                 eInvErrMsg = eInvErrMsg + "Party Phone length should between 6 to 12 only " + System.Environment.NewLine;
-                            else
+                            else if (string.IsNullOrWhiteSpace(dataInput.BuyerDtls.Ph))
                                 dataInput.BuyerDtls.Ph = null;
 
                             dataInput.BuyerDtls.Em = invoice.party_email;
                             if (!string.IsNullOrWhiteSpace(dataInput.BuyerDtls.Em) && (dataInput.BuyerDtls.Em.Length < 6 || dataInput.BuyerDtls.Em.Length > 100))
                                 eInvErrMsg = eInvErrMsg + "Party Email length should between 6 to 100 only " + System.Environment.NewLine;
-                            else
+                            else if (string.IsNullOrWhiteSpace(dataInput.BuyerDtls.Em))
                                 dataInput.BuyerDtls.Em = null;
 
 

@@ -46,7 +46,10 @@ namespace Integration.Tests
         {
             var dtResult = new DataTable();
             string error;
-            var list = EInvoice.GetEInvoice(new List<EInvoice.EInvoiceDataInput> { Invoice("S-1", "29BBBBB1111B1Z1") }, dtResult, ProjectMode.Calveria, out error);
+            var input = Invoice("S-1", "29BBBBB1111B1Z1");
+            input.location_phone = "9822012345"; input.location_email = " ";
+            input.party_phone = ""; input.party_email = "purchase@deccanpack.in";
+            var list = EInvoice.GetEInvoice(new List<EInvoice.EInvoiceDataInput> { input }, dtResult, ProjectMode.Calveria, out error);
 
             var inv = Assert.Single(list);
             Assert.Equal(0, dtResult.Rows.Count);
@@ -57,6 +60,7 @@ namespace Integration.Tests
             Assert.Equal(1000, inv.ValDtls.AssVal);
             Assert.Equal(180, inv.ValDtls.IgstVal);
             Assert.Equal(1180, inv.ValDtls.TotInvVal);
+            Assert.Equal(new[] { "9822012345", null, null, "purchase@deccanpack.in" }, new[] { inv.SellerDtls.Ph, inv.SellerDtls.Em, inv.BuyerDtls.Ph, inv.BuyerDtls.Em });
         }
 
         [Fact]
