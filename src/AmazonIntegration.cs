@@ -1014,8 +1014,9 @@ namespace Integration
         /// <summary>
         /// Extracts the report zip next to itself, then loads the CSV whose name is built from the
         /// report type, the seller and the date range. For example, B2B, seller S1, from 2020-01-01
-        /// to 2020-01-31 gives "GST_MTR_B2B_CUSTOM-S1-2020_01_01-2020_01_31.csv". Extraction errors
-        /// are ignored, because a file left by an earlier run may still be present.
+        /// to 2020-01-31 gives "GST_MTR_B2B_CUSTOM-S1-2020_01_01-2020_01_31.csv". A file of the same
+        /// name left by an earlier report is replaced. Extraction errors are ignored; a missing CSV
+        /// then sets Error.
         /// </summary>
         public static DataTable GetExcelData(string ReportZipFilePath, AmazonReportRequestMode mode, string SellerID, DateTime FromDate, DateTime ToDate, out string Error)
         {
@@ -1023,7 +1024,9 @@ namespace Integration
             try
             {
 
-                System.IO.Compression.ZipFile.ExtractToDirectory(ReportZipFilePath, Path.GetDirectoryName(ReportZipFilePath));
+                using (var zip = System.IO.Compression.ZipFile.OpenRead(ReportZipFilePath))
+                    foreach (var entry in zip.Entries)
+                        System.IO.Compression.ZipFileExtensions.ExtractToFile(entry, Path.Combine(Path.GetDirectoryName(ReportZipFilePath), entry.FullName), true);
             }
             catch (Exception)
             {

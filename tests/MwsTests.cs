@@ -202,13 +202,18 @@ namespace Integration.Tests
         public void GetExcelData_reads_the_sales_csv_from_the_downloaded_zip()
         {
             DateTime from = new DateTime(2021, 3, 1), to = new DateTime(2021, 3, 31);
-            string error, good = DownloadZip("GST_MTR_B2B_CUSTOM-S1-2021_03_01-2021_03_31.csv", "Invoice Number,Invoice Amount\nINV-1,118\nINV-2,236\n");
+            string error, good = DownloadZip("GST_MTR_B2B_CUSTOM-S1-2021_03_01-2021_03_31.csv", "Invoice Number,Invoice Amount\nINV-1,893.76\nINV-2,236\n");
             DataTable dt = GetExcelData(good, AmazonReportRequestMode.B2B_SalesReport, "S1", from, to, out error);
             File.Delete(good);
-            File.Delete(Path.Combine(Path.GetDirectoryName(good), "GST_MTR_B2B_CUSTOM-S1-2021_03_01-2021_03_31.csv"));
 
             Assert.Equal("", error);
             Assert.Equal(new[] { "INV-1", "INV-2" }, dt.Rows.Cast<DataRow>().Select(x => x["Invoice Number"]));
+
+            string corrected = DownloadZip("GST_MTR_B2B_CUSTOM-S1-2021_03_01-2021_03_31.csv", "Invoice Number,Invoice Amount\nINV-1,905.96\nINV-2,236\n");
+            dt = GetExcelData(corrected, AmazonReportRequestMode.B2B_SalesReport, "S1", from, to, out error);
+            File.Delete(corrected);
+            File.Delete(Path.Combine(Path.GetDirectoryName(corrected), "GST_MTR_B2B_CUSTOM-S1-2021_03_01-2021_03_31.csv"));
+            Assert.Equal("905.96", dt.Rows[0]["Invoice Amount"]);
 
             string bad = DownloadZip("GST_MTR_B2C_CUSTOM-S1-2021_03_01-2021_03_31.csv", "Invoice Number\nINV-3\n");
             dt = GetExcelData(bad, AmazonReportRequestMode.B2B_SalesReport, "S1", from, to, out error);
