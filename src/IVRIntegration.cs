@@ -79,6 +79,7 @@ namespace Integration
             post.Add("To", to_phone);
             post.Add("CallerID", "01100000000");
             post.Add("CallType", "trans");
+            post.Add("StatusCallback", callback_url);
             string postString = "";
             foreach (KeyValuePair<string, string> val in post)
             {

@@ -64,6 +64,7 @@ namespace Stubs
                     { "To", form["To"] },
                     { "PhoneNumberSid", form["CallerID"] },
                     { "Status", "in-progress" },
+                    { "StatusCallback", form["StatusCallback"] },
                     { "DateCreated", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }
                 };
                 account.calls.Add(call);

@@ -23,13 +23,14 @@ namespace Integration.Tests
         [Fact]
         public void ClickToCall_records_the_call()
         {
-            var ret = IVRIntegration.ClickToCall("9000000001", "9000000002", "");
+            var ret = IVRIntegration.ClickToCall("9000000001", "9000000002", "https://erp.example.com/ivr/status?lead=7&src=web");
 
             Assert.Equal(IntegrationReturnCode.Ok, ret.ReturnCode);
             var call = JObject.Parse(ret.Message)["Call"];
             Assert.Equal("9000000001", (string)call["From"]);
             Assert.Equal("9000000002", (string)call["To"]);
             Assert.False(string.IsNullOrEmpty((string)call["Sid"]));
+            Assert.Equal("https://erp.example.com/ivr/status?lead=7&src=web", (string)call["StatusCallback"]);
         }
 
         [Fact]
