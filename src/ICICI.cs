@@ -66,10 +66,9 @@ namespace Integration
                         return new IntegrationRetObject(IntegrationReturnCode.Error, ex.Message);
                     }
 
-                    // Both RESPONSE and STATUS must equal "Success" in any letter case. If either
-                    // is null, ToUpper throws outside the try above, so a decrypted reply lacking
-                    // these fields escapes as an exception.
-                    if (decryptedStatus.ToUpper() == ("Success").ToUpper() && TransactionStatus.ToUpper() == ("Success").ToUpper())
+                    // Both RESPONSE and STATUS must equal "Success" in any letter case. A reply
+                    // lacking either field is not a success.
+                    if ((decryptedStatus ?? "").ToUpper() == ("Success").ToUpper() && (TransactionStatus ?? "").ToUpper() == ("Success").ToUpper())
                     {
                         ABLogger.LogInfo(MethodBase.GetCurrentMethod(), "*****ICICI-Int : Transaction : Response Decrypted : " + PostData, "ICIC");
                         IntegrationRetObject retObj = new IntegrationRetObject(IntegrationReturnCode.Ok, utrno);

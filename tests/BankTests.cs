@@ -40,6 +40,7 @@ namespace Integration.Tests
             IciciBank.Seed("icici-key", m_Bank.Private, m_Client.Public);
             IciciBank.SeedTransaction("TX1001", "SUCCESS", "UTR9001");
             IciciBank.SeedTransaction("TX1002", "PENDING", "");
+            IciciBank.SeedTransaction("TX1003", null, "");
         }
 
         static ICICI.PaymentTransactionRequest Req(string id)
@@ -58,10 +59,10 @@ namespace Integration.Tests
         [Fact]
         public void Payment_TransactionStatus_gives_one_result_per_item()
         {
-            var ret = ICICI.Payment_TransactionStatus(new List<ICICI.PaymentTransactionRequest> { Req("TX-1001"), Req("TX-1002"), Req("TX-9999") });
+            var ret = ICICI.Payment_TransactionStatus(new List<ICICI.PaymentTransactionRequest> { Req("TX-1001"), Req("TX-1002"), Req("TX-1003"), Req("TX-9999") });
             Assert.Equal(IntegrationReturnCode.Ok, ret.ReturnCode);
             var items = JArray.Parse(ret.JsonDataTable).Select(i => (string)i["transaction_id"] + " " + (string)i["error_message"] + " " + (string)i["utr_no"]);
-            Assert.Equal(new[] { "TX-1001 Success UTR9001", "TX-1002 PENDING ", "TX-9999 FAILURE " }, items);
+            Assert.Equal(new[] { "TX-1001 Success UTR9001", "TX-1002 PENDING ", "TX-1003  ", "TX-9999 FAILURE " }, items);
 
             Assert.Equal(IntegrationReturnCode.Error, ICICI.Payment_TransactionStatus(new List<ICICI.PaymentTransactionRequest>()).ReturnCode);
         }
