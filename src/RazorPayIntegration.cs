@@ -156,15 +156,15 @@ namespace Integration
 				{
 					credentials = string.Format("{0}:{1}", apiKey, secretKey);
 				}
-				// Bank branch lookups are sent as plain GET without authorization or body; other
-				// types always carry Basic auth and the body.
+				// Bank branch lookups are sent as plain GET without authorization; other types
+				// carry Basic auth. Only POST types carry the body.
 				if (urltype != url_type.GetIFSCDetail)
 				{
 					req.Headers.Add(HttpRequestHeader.Authorization, "Basic " + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(credentials)));
-					req.ContentLength = System.Text.Encoding.UTF8.GetByteCount(dataString);
 				}
-				if (urltype != url_type.GetIFSCDetail)
+				if (req.Method == "POST")
 				{
+					req.ContentLength = System.Text.Encoding.UTF8.GetByteCount(dataString);
 					using (var writer = new StreamWriter(req.GetRequestStream()))
 					{
 						writer.Write(dataString);
@@ -184,6 +184,7 @@ namespace Integration
 				if (webexp.Response != null)
 				{
 					var exp = new StreamReader(webexp.Response.GetResponseStream()).ReadToEnd();
+					webexp.Response.Close();
 					dynamic json = JsonConvert.DeserializeObject(exp);
 					if (json != null)
 					{
