@@ -95,16 +95,16 @@ public static class CashFree {
             }
 
             result = string.Empty;
-            // GetResponse throws on a non-success HTTP status. The catch below then leaves result
-            // empty, and callers report that as a blank response.
+            // GetResponse throws on a non-success HTTP status. The catch below logs it and leaves
+            // result empty, and callers report that as a blank response.
             using (StreamReader sr = new StreamReader(req.GetResponse().GetResponseStream()))
             {
                 result = sr.ReadToEnd();
             }
             return result;
         }
-        catch (System.Exception) {
-
+        catch (System.Exception ex) {
+            ABLogger.LogException(MethodBase.GetCurrentMethod(), ex, "Cash Free postData Failure : " + url, "");
         }
         finally
         {
