@@ -68,9 +68,7 @@ namespace Integration
 
                             if (invoice.e_commerce_supply)
                             {
-                                // The e-commerce operator GSTIN is taken from the party GSTIN
-                                // here, not from e_comm_party_gst.
-                                dataInput.TranDtls.EcmGstin = invoice.party_gst_no;
+                                dataInput.TranDtls.EcmGstin = invoice.e_comm_party_gst;
 
                                 if (!string.IsNullOrWhiteSpace(dataInput.TranDtls.EcmGstin))
                                     if (dataInput.TranDtls.EcmGstin.Length != 15)

@@ -49,12 +49,14 @@ namespace Integration.Tests
             var input = Invoice("S-1", "29BBBBB1111B1Z1");
             input.location_phone = "9822012345"; input.location_email = " ";
             input.party_phone = ""; input.party_email = "purchase@deccanpack.in";
+            input.e_commerce_supply = true; input.e_comm_party_gst = "07CCCCC2222C1Z3";
             var list = EInvoice.GetEInvoice(new List<EInvoice.EInvoiceDataInput> { input }, dtResult, ProjectMode.Calveria, out error);
 
             var inv = Assert.Single(list);
             Assert.Equal(0, dtResult.Rows.Count);
             Assert.Equal("27", inv.SellerDtls.Stcd);
             Assert.Equal("29", inv.BuyerDtls.Pos);
+            Assert.Equal("07CCCCC2222C1Z3", inv.TranDtls.EcmGstin);
             Assert.Equal("1", inv.EwbDtls.TransMode);
             Assert.Equal(1180, inv.ItemList[0].TotItemVal);
             Assert.Equal(1000, inv.ValDtls.AssVal);
