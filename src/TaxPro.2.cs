@@ -347,7 +347,10 @@ namespace Integration
                             {
                                 bill.toPlace = b.destination;
                                 bill.toStateCode = b.party_state_code;
-                                bill.actToStateCode = b.actual_to_state_code;
+                                if (b.actual_to_state_code != 0)
+                                    bill.actToStateCode = b.actual_to_state_code;
+                                else
+                                    bill.actToStateCode = b.party_state_code;
                                 bill.toPincode = b.party_pin;
 
                                 if (bill.toStateCode < 1 || bill.toStateCode >= 99)

@@ -52,7 +52,9 @@ namespace Integration.Tests
             string error;
             var bad = Bill("S-2", 0);
             bad.detail[0].unit_name = "dozen";
-            var main = EWay.GetEWayBills(new List<EWay.EWayDataInput> { Bill("S-1", 29), bad }, dtResult, ProjectMode.Calveria, out error);
+            var good = Bill("S-1", 29);
+            good.actual_to_state_code = 0;
+            var main = EWay.GetEWayBills(new List<EWay.EWayDataInput> { good, bad }, dtResult, ProjectMode.Calveria, out error);
 
             Assert.Equal("", error);
             Assert.Equal(2, main.billLists.Count);
@@ -61,6 +63,7 @@ namespace Integration.Tests
             Assert.Equal("Widget large", first.itemList[0].productName);
             Assert.Equal("NOS", first.itemList[0].qtyUnit);
             Assert.Equal(7318, first.mainHsnCode);
+            Assert.Equal(29, first.actToStateCode);
             Assert.Equal(0.5, first.OthValue);
             Assert.Equal(1180.5, first.totInvValue);
             var rows = dtResult.Rows.Cast<DataRow>().Select(r => r["bill_no"] + ": " + r["response"]).ToArray();
