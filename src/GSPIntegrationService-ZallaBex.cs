@@ -142,7 +142,7 @@ namespace Integration
                     case 100: return new IntegrationRetObject(IntegrationReturnCode.Error, "API credentials do not match");
                     case 103: return new IntegrationRetObject(IntegrationReturnCode.Error, "Unknown exceptions, Please check API URL and model fields and values");
                 }
-                return new IntegrationRetObject(IntegrationReturnCode.Ok, "");
+                return new IntegrationRetObject(IntegrationReturnCode.Error, "Unknown response: " + resultString);
             }
         }
     }
