@@ -39,9 +39,8 @@ namespace Integration
                     // ASCII gives one byte per character, so the character count equals
                     // data.Length.
                     wr.ContentLength = dataString.Length;
-                    req = wr.GetRequestStream();
-                    req.Write(data, 0, data.Length);
-                    req.Close();
+                    using (req = wr.GetRequestStream())
+                        req.Write(data, 0, data.Length);
                 }
 
                 using (WebResponse response = wr.GetResponse())
