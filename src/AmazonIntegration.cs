@@ -916,12 +916,13 @@ namespace Integration
         /// </summary>
         public static IntegrationRetObject GetReport(string report_id, string ext = "zip")
         {
+            GetReportRequest request = null;
             try
             {
                 MarketplaceWebServiceConfig config = new MarketplaceWebServiceConfig();
                 config.ServiceURL = m_ServiceURL;
                 config.SetUserAgentHeader(m_ApplicationName, "1", "C#");
-                GetReportRequest request = new GetReportRequest();
+                request = new GetReportRequest();
                 request.Merchant = m_SellerID;
                 request.MWSAuthToken = m_AuthTokenForABSellerToABDeveloper;
                 request.ReportId = report_id;
@@ -945,6 +946,8 @@ namespace Integration
             }
             catch (Exception ex)
             {
+                if (request != null && request.Report != null)
+                    request.Report.Close();
                 return new IntegrationRetObject(IntegrationReturnCode.Error, "Error in generating report: " + ex.Message);
             }
         }

@@ -144,6 +144,9 @@ namespace Integration.Tests
         {
             string request_id = MwsServer.SeedRequest("S1", B2B, DateTime.Now, DateTime.Today, DateTime.Today);
             string report_id = MwsServer.AttachReport(request_id, Encoding.UTF8.GetBytes("a,b\n1,2\n"));
+            m_AuthTokenForABSellerToABDeveloper = "T2";
+            Assert.Equal(IntegrationReturnCode.Error, GetReport(report_id, "csv").ReturnCode);
+            m_AuthTokenForABSellerToABDeveloper = "T1";
 
             IntegrationRetObject r = GetReport(report_id, "csv");
 
