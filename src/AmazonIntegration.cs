@@ -364,8 +364,8 @@ namespace Integration
         }
         /// <summary>
         /// Fetches the line items for one order. On any exception it waits five seconds and tries
-        /// once more when Retry is true. After a second failure it returns an empty list, so the
-        /// order is still kept, just with no items.
+        /// once more when Retry is true. A second failure is thrown on, so the order list is
+        /// reported as failed rather than kept with no items.
         /// </summary>
         private static List<OrderItem> GetOrderDetail(string order_id, bool Retry)
         {
@@ -397,7 +397,7 @@ namespace Integration
                     System.Threading.Thread.Sleep(5000);
                     return GetOrderDetail(order_id, false);
                 }
-                return new List<OrderItem>();
+                throw;
             }
         }
         /// <summary>

@@ -60,6 +60,8 @@ namespace Stubs
         }
 
         public static int m_PageSize = 2;
+        // ListOrderItems calls answered before the seller is throttled; below 0 there is no limit.
+        public static int m_ItemsQuota = -1;
         static readonly Dictionary<string, string> m_Developers = new Dictionary<string, string>();
         static readonly Dictionary<string, string> m_Sellers = new Dictionary<string, string>();
         static readonly List<MwsOrder> m_Orders = new List<MwsOrder>();
@@ -75,6 +77,7 @@ namespace Stubs
             {
                 m_Developers.Clear(); m_Sellers.Clear(); m_Orders.Clear(); m_Supply.Clear(); m_Requests.Clear(); m_Tokens.Clear();
                 m_PageSize = 2;
+                m_ItemsQuota = -1;
             }
         }
 
@@ -185,6 +188,10 @@ namespace Stubs
             MwsOrder o = m_Orders.FirstOrDefault(x => x.seller_id == seller && x.order_id == order_id);
             if (o == null)
                 return Error(400, "InvalidParameterValue", "Invalid AmazonOrderId: " + order_id);
+            if (m_ItemsQuota == 0)
+                return Error(503, "RequestThrottled", "Request is throttled");
+            if (m_ItemsQuota > 0)
+                m_ItemsQuota--;
             var items = o.items.Select((i, n) => new XElement("OrderItem",
                 Set("ASIN", i.asin),
                 new XElement("SellerSKU", i.sku),

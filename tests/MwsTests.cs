@@ -76,6 +76,11 @@ namespace Integration.Tests
             Assert.Equal(36, item.ItemTax);
             Assert.Equal(2, item.QuantityShipped);
 
+            MwsServer.m_ItemsQuota = 1;
+            r = GetOrderList(m_Setup, new DateTime(2021, 3, 1), new DateTime(2021, 4, 1));
+            Assert.False(r.Success);
+            Assert.StartsWith("RequestThrottled:", r.Message);
+
             r = GetOrderList(m_Setup, new DateTime(2022, 1, 1), new DateTime(2022, 2, 1));
             Assert.False(r.Success);
             Assert.Equal("Order not found", r.Message);
