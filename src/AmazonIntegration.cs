@@ -952,9 +952,8 @@ namespace Integration
             }
         }
         /// <summary>
-        /// Parses the first 8 characters as dd/MM/yy, for example "24/01/20". On failure it returns
-        /// DBMinimumDate for empty input. For a parse failure it returns whatever TryParseExact
-        /// left in the out value.
+        /// Parses the first 8 characters as dd/MM/yy, for example "24/01/20". An empty input or a
+        /// parse failure gives DBMinimumDate.
         /// </summary>
         public static DateTime ToDateTimeFromString(string strDate)
         {
@@ -970,11 +969,11 @@ namespace Integration
             {
                 return ds;
             }
-            return ds;
+            return IntegrationConvert.DBMinimumDate;
         }
         /// <summary>
         /// Parses the first 10 characters as dd.MM.yyyy, as found in settlement date fields, for
-        /// example "24.01.2020". An empty input gives DBMinimumDate.
+        /// example "24.01.2020". An empty input or a parse failure gives DBMinimumDate.
         /// </summary>
         public static DateTime ToDateTimeFromStringTenDigit(string strDate)
         {
@@ -990,7 +989,7 @@ namespace Integration
             {
                 return ds;
             }
-            return ds;
+            return IntegrationConvert.DBMinimumDate;
         }
         /// <summary>
         /// Appends an error text row. A "description" column is created only when the table has no
