@@ -98,10 +98,10 @@ namespace Integration
             swt = new StreamWriter(httpWReq.GetRequestStream());
             swt.Write(postString);
             swt.Close();
-            var response = (HttpWebResponse)httpWReq.GetResponse();
             string responseString = null;
             try
             {
+                var response = (HttpWebResponse)httpWReq.GetResponse();
                 using (var sr = new StreamReader(response.GetResponseStream()))
                 {
                     responseString = sr.ReadToEnd();
@@ -113,7 +113,7 @@ namespace Integration
                 {
                     ABLogger.LogInfo(System.Reflection.MethodBase.GetCurrentMethod(), "Call Not Connected on " + to_phone + " " + ex1.Message, "LeadCall");
                 }
-                return new IntegrationRetObject(IntegrationReturnCode.Ok, ex1.Message);
+                return new IntegrationRetObject(IntegrationReturnCode.Error, ex1.Message);
             }
             if (from_phone == "9000000000")
             {
@@ -153,7 +153,7 @@ namespace Integration
             }
             catch (Exception ex1)
             {
-                return new IntegrationRetObject(IntegrationReturnCode.Ok, ex1.Message);
+                return new IntegrationRetObject(IntegrationReturnCode.Error, ex1.Message);
             }
             return new IntegrationRetObject(IntegrationReturnCode.Ok, responseString);
         }

@@ -31,6 +31,8 @@ namespace Integration.Tests
             Assert.Equal("9000000002", (string)call["To"]);
             Assert.False(string.IsNullOrEmpty((string)call["Sid"]));
             Assert.Equal("https://erp.example.com/ivr/status?lead=7&src=web", (string)call["StatusCallback"]);
+
+            Assert.Equal(IntegrationReturnCode.Error, IVRIntegration.ClickToCall("9000000001", "", "").ReturnCode);
         }
 
         [Fact]
@@ -43,6 +45,9 @@ namespace Integration.Tests
 
             Assert.Equal(sid, (string)Assert.Single(today["Calls"])["Sid"]);
             Assert.Empty(yesterday["Calls"]);
+
+            ExotelStandIn.Seed("<ACCOUNT_SID>", "<API_KEY>", "rotated-token");
+            Assert.Equal(IntegrationReturnCode.Error, IVRIntegration.GetCallLogs(Day(0), Day(0), "").ReturnCode);
         }
 
         [Fact]
