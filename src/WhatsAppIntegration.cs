@@ -45,7 +45,7 @@ namespace Integration
 
                 // Setting the Parameters and Method for Request  
                 req.Timeout = 30000;
-                req.ContentType = "application/json,multipart/form-data"; ;
+                req.ContentType = "application/json";
                 req.Method = "POST";
                 // Length is the UTF-8 byte count, not the character count, so multi-byte text
                 // still fits.
