@@ -112,7 +112,7 @@ namespace Integration
             public List<string> attachment_paths;
         }
 
-        public static void SendWhatsAppMessage(RequestInfo info)
+        public static IntegrationRetObject SendWhatsAppMessage(RequestInfo info)
         {            
             var client = new RestClient(info.url);
             RestRequest request = new RestRequest(Method.POST);
@@ -146,8 +146,8 @@ namespace Integration
             {
                 mobiles.Add(groupIds.Remove(groupIds.Length - 1));
             }
-            // Any exception, including one from a bad file read, ends the loop silently, so a
-            // group send is skipped if the phone send throws; the response is never inspected.
+            // Any exception, including one from a bad file read, or a refused send ends the loop
+            // with an Error, so a group send is skipped if the phone send fails.
             try
             {
                 // At most two requests are sent: one with all phone numbers, then one with all
@@ -192,12 +192,16 @@ namespace Integration
                         request.AddParameter("receiverMobileNo", param);
                     }
                     IRestResponse response = client.Execute(request);
+                    if (!response.IsSuccessful)
+                        return new IntegrationRetObject(IntegrationReturnCode.Error, "Error: " + (response.ErrorMessage ?? response.Content));
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                return new IntegrationRetObject(IntegrationReturnCode.Error, ex.Message);
             }
             finally { }
+            return new IntegrationRetObject(IntegrationReturnCode.Ok, "");
         }
     }
 }

@@ -22,13 +22,14 @@ namespace Integration.Tests
             string file = Path.Combine(Path.GetTempPath(), "invoice-wa.pdf");
             File.WriteAllBytes(file, new byte[] { 37, 80, 68, 70, 0, 255 });
 
-            WhatsAppIntegration.SendWhatsAppMessage(new WhatsAppIntegration.RequestInfo
+            var ret = WhatsAppIntegration.SendWhatsAppMessage(new WhatsAppIntegration.RequestInfo
             {
                 url = m_Url, user_name = "erp", password = "secret", message = "Your invoice",
                 phone_no = "9100000001,9100000002,team@g.us",
                 attachment_paths = new List<string> { file, " ", Path.Combine(Path.GetTempPath(), "missing-wa.pdf") }
             });
 
+            Assert.Equal(IntegrationReturnCode.Ok, ret.ReturnCode);
             Assert.Equal(2, WhatsAppStandIn.Messages.Count);
             var phones = WhatsAppStandIn.Messages[0];
             var group = WhatsAppStandIn.Messages[1];
@@ -42,12 +43,14 @@ namespace Integration.Tests
         [Fact]
         public void SendWhatsAppMessage_with_a_wrong_password_records_nothing()
         {
-            WhatsAppIntegration.SendWhatsAppMessage(new WhatsAppIntegration.RequestInfo
+            var ret = WhatsAppIntegration.SendWhatsAppMessage(new WhatsAppIntegration.RequestInfo
             {
                 url = m_Url, user_name = "erp", password = "wrong", message = "Hi", phone_no = "9100000001"
             });
 
             Assert.Empty(WhatsAppStandIn.Messages);
+            Assert.Equal(IntegrationReturnCode.Error, ret.ReturnCode);
+            Assert.Contains("Invalid username or password", ret.Message);
         }
     }
 }
